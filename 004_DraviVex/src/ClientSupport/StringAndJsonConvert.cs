@@ -1,0 +1,58 @@
+using System;
+using System.Web.Script.Serialization;
+
+namespace ClientSupport
+{
+    public class StringAndJsonConvert
+    {
+        public StringAndJsonConvert() { 
+        
+        
+        }
+        #region  结构转json
+        /// <param name="actualObject">要序列化成json的对象</param>
+        /// <returns>返回json</returns>
+        public static string StructToJson(Object actualObject)
+        {
+            JavaScriptSerializer jsreialize = new JavaScriptSerializer();
+            string json = jsreialize.Serialize(actualObject);           
+            return json;
+        }
+        #endregion
+
+        #region  json转结构
+        /// <summary>
+        /// json转对象
+        /// </summary>
+        /// <param name="logInfo">json</param>
+        /// <returns>生成后的对象</returns>
+        public static LoginMessage LoginResultJsonToString(string logInfo)
+        {
+            JavaScriptSerializer jsreialize = new JavaScriptSerializer();
+            LoginMessage responseMessage = jsreialize.Deserialize<LoginMessage>(logInfo);          
+            return responseMessage;
+        }
+        #endregion
+
+        #region  json转结构
+        /// <summary>
+        /// json转对象
+        /// </summary>
+        /// <param name="requestResponseInfo">json</param>
+        /// <returns>生成后的对象</returns>
+        public static RequestResponseMessage RequestResponseJsonToString(string requestResponseInfo)
+        {
+            JavaScriptSerializer jsreialize = new JavaScriptSerializer();
+            RequestResponseMessage responseMessage = new RequestResponseMessage();
+
+            try {
+                responseMessage = jsreialize.Deserialize<RequestResponseMessage>(requestResponseInfo);
+            } catch (Exception e) {
+                LogRecord.WriteLogTxt(e);
+            }
+            return responseMessage;
+        }
+        #endregion
+
+    }
+}

@@ -1,0 +1,84 @@
+using System;
+using System.Threading;
+using System.Globalization;
+using System.Windows.Forms;
+using System.ComponentModel;
+
+namespace DraviVex
+{
+    public class SwitchLanguage
+    {
+        public static string DefaultLanguage = "zh_cn";
+
+        public static void SetDefaultLanguage(string lang)
+        {
+            Thread.CurrentThread.CurrentUICulture = new CultureInfo(lang);
+            DefaultLanguage = lang;
+        }
+
+        /// <summary>
+        /// 加载语言包到窗体
+        /// </summary>
+        /// <param name="form">窗体</param>
+        /// <param name="formType">窗体类型</param>
+        public static void LoadLanguage(Form form, Type formType)
+        {
+            if (form != null)
+            {
+                //资源文件
+                ComponentResourceManager resources = new ComponentResourceManager(formType);
+                resources.ApplyResources(form, "$this");
+                Loading(form, resources);
+            }
+        }
+
+        /// <summary>
+        /// 加载窗体资源文件
+        /// </summary>
+        /// <param name="control">控件</param>
+        /// <param name="resources">资源文件</param>
+        private static void Loading(Control control, ComponentResourceManager resources)
+        {
+            if (control is MenuStrip)
+            {
+                resources.ApplyResources(control, control.Name);
+                MenuStrip ms = (MenuStrip)control;
+                if (ms.Items.Count > 0)
+                {
+                    foreach (ToolStripMenuItem tsmi in ms.Items)
+                    {
+                        MessageBox.Show(tsmi.Name);
+                        Loading(tsmi, resources);
+                    }
+                }
+            }
+            foreach (Control con in control.Controls)
+            {
+                MessageBox.Show(con.Name);
+                resources.ApplyResources(con, con.Name);
+                Loading(con, resources);
+            }
+        }
+
+        /// <summary>
+        /// 加载菜单里具体子项的资源文件
+        /// </summary>
+        /// <param name="item">子菜单</param>
+        /// <param name="resources">资源文件</param>
+        private static void Loading(ToolStripMenuItem item, ComponentResourceManager resources)
+        {
+            if (item != null)
+            {
+                resources.ApplyResources(item, item.Name);
+                ToolStripMenuItem tsmi = item;
+                if (tsmi.DropDownItems.Count > 0)
+                {
+                    foreach (ToolStripMenuItem items in tsmi.DropDownItems)
+                    {
+                        Loading(items, resources);
+                    }
+                }
+            }
+        }
+    }
+}
