@@ -7,6 +7,7 @@ using System.IO;
 using System.Management; // need manual add reference
 using System.Diagnostics;//执行exe
 using ManagedServices;//3dsmax集成化接口
+using ToolBoxClient;
 
 namespace DraviVex
 {

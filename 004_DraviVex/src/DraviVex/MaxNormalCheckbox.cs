@@ -5,7 +5,7 @@ namespace DraviVex
 {
     public class MaxNormalCheckbox : CheckBox
     {
-        private ButtonInfo buttonInfo = new ButtonInfo();
+        private MulitLanguage buttonInfo = new MulitLanguage();
         public MaxNormalCheckbox()
         {
             this.Text = null;
@@ -23,7 +23,7 @@ namespace DraviVex
         }
         public void SetText(string menuName)
         {
-            this.Text = this.Text + buttonInfo.GetValue(menuName); 
+            this.Text = this.Text + buttonInfo.GetText(menuName); 
         }
         public void BringTop(Control control)
         {
