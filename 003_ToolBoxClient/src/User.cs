@@ -7,10 +7,12 @@ namespace ToolBoxClient
         private string _password;
         private bool _haveVerificationCode;
         private string _verificationCode;
+        private string _macaddr;
         public string name { get => _name; set => _name = value; }
         public string password { get => _password; set => _password = value; }
         public bool haveVerificationCode { get => _haveVerificationCode; set => _haveVerificationCode = value; }
         public string verificationCode { get => _verificationCode; set => _verificationCode = value; }
+        public string macaddr { get => _macaddr; set => _macaddr = value; }
     }
 
     // >>>登录响应格式

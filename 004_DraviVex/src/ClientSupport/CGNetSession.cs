@@ -11,6 +11,7 @@ using System.Security.Cryptography;
 using System.Web.Script.Serialization;
 using DraviVex;
 using Timer = System.Timers.Timer;
+using ToolBoxClient;
 
 namespace ClientSupport
 {
@@ -24,6 +25,7 @@ namespace ClientSupport
         private Timer aliveTimer;
         private Timer autoReloginTimer;
         private Timer updateNoticeTimer;
+        private Timer synchroniseDataTimer;
 
         public event LoginHandler loginHandler;
         public event NetworkDisconnectHandler networkDisconnectHandler;
@@ -48,6 +50,7 @@ namespace ClientSupport
 
             //自动重连定时器，网络连接异常后，定时执行重新连接
             autoReloginTimer = new Timer(3 * 60 * 1000);
+            autoReloginTimer.Elapsed += new ElapsedEventHandler(autoReloginTimer_Elapsed);
             autoReloginTimer.AutoReset = true;
             autoReloginTimer.Enabled = false;
 
@@ -56,6 +59,12 @@ namespace ClientSupport
             updateNoticeTimer.Elapsed += new ElapsedEventHandler(updateNoticeTimer_Elapsed);
             updateNoticeTimer.AutoReset = true;
             updateNoticeTimer.Enabled = false;
+
+            //数据同步定时器，每分钟同步一次用户的组件文档文件
+            synchroniseDataTimer = new Timer(60 * 1000);
+            synchroniseDataTimer.Elapsed += new ElapsedEventHandler(SynchroniseDataTimer_Elapsed);
+            synchroniseDataTimer.AutoReset = true;
+            synchroniseDataTimer.Enabled = false;
         }
         //此处开启是为了支持用户注销操作（没有退出，只是注销会话，故停止定时器）
         public void enableAliveTimer(bool enabled)
@@ -69,6 +78,10 @@ namespace ClientSupport
         public void enableNoticeTimer(bool enabled)
         {
             updateNoticeTimer.Enabled = enabled;
+        }
+        public void enableSynchroniseDataTimer(bool enabled)
+        {
+            synchroniseDataTimer.Enabled = enabled;
         }
 
 
@@ -90,7 +103,7 @@ namespace ClientSupport
         {
             MulitLanguage lang = new MulitLanguage();
             string msg2 = lang.GetText("UserOffline_Tip");
-            CGMessagebox.Show(msg2);
+            CGToolBoxForm.Show(msg2);
         }
 
         private void default_networkdisconnect_handler()
@@ -313,7 +326,7 @@ namespace ClientSupport
                                 FilesUploadAndDownload.GetFile(corePath, eachFile.name, eachFile.id);
                             }
                         }
-                        string iniOldPath = corePath + "start.ini";   //下载下来的对应的服务器环境启动文件
+                        string iniOldPath = corePath + "//start.ini";   //下载下来的对应的服务器环境启动文件
                         string iniNewPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\ToolBoxClient\\start.ini";   //本地启动文件
                         if (File.Exists(iniOldPath))
                         {

@@ -82,13 +82,22 @@ namespace ClientSupport
 
         public static void Show(string text)
         {
-            CGToolBoxForm t = new CGToolBoxForm(true);
-            System.Drawing.Point pointlocation = GetBoxLocation(t.Size);
-            t.StartPosition = FormStartPosition.Manual;
-            t.Location = pointlocation;
-            t.SetTextMessage(text);
-            t.Show();
-            t.BringToFront();
+            //提示框在自己的界面线程中显示，不阻塞调用它的计时器线程
+            Thread thread = new Thread(() =>
+            {
+                CGToolBoxForm t = new CGToolBoxForm(true);
+                System.Drawing.Point pointlocation = GetBoxLocation(t.Size);
+                t.StartPosition = FormStartPosition.Manual;
+                t.Location = pointlocation;
+                t.SetTextMessage(text);
+                ClientMainPanelValue.tbMessageBox = t;
+                t.Show();
+                t.BringToFront();
+                Application.Run(t);
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.IsBackground = true;
+            thread.Start();
         }
         public void SetTextMessage(string messageinfo)
         {

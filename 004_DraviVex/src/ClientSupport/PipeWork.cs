@@ -3,6 +3,7 @@ using System.Text;
 using System.IO;
 using System.IO.Pipes;
 using System.Security.Principal;
+using ToolBoxClient;
 
 namespace ClientSupport
 {

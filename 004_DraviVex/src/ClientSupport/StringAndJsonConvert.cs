@@ -1,5 +1,6 @@
 using System;
 using System.Web.Script.Serialization;
+using ToolBoxClient;
 
 namespace ClientSupport
 {
