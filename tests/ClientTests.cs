@@ -167,7 +167,12 @@ namespace Tests
             Assert.Equal(1, ToolServer.Login("secret"));
             Assert.Equal(0, ToolServer.Login("wrong"));
             ToolServer.Stop();
-            try { Assert.Equal(-1, ToolServer.Login("secret")); }
+            int timeouts = ToolBoxHttpService.timeoutTimes;
+            try
+            {
+                Assert.Equal(-1, ToolServer.Login("secret"));
+                Assert.Equal(timeouts + 1, ToolBoxHttpService.timeoutTimes);
+            }
             finally { ToolServer.Start(); }
         }
 
