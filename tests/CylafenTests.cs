@@ -39,14 +39,20 @@ namespace Tests
             File.WriteAllText(path + ".meta", "guid: " + G + guid);
         }
 
-        static string Draw()
+        // What the action writes to standard output.
+        static string Output(Action action)
         {
             TextWriter console = Console.Out;
-            StringWriter drawn = new StringWriter();
-            Console.SetOut(drawn);
-            try { CloudBake.s_CloudBake.Repaint(); }
+            StringWriter written = new StringWriter();
+            Console.SetOut(written);
+            try { action(); }
             finally { Console.SetOut(console); }
-            return drawn.ToString();
+            return written.ToString();
+        }
+
+        static string Draw()
+        {
+            return Output(() => CloudBake.s_CloudBake.Repaint());
         }
 
         static void BakeUntilOffered()
@@ -131,12 +137,7 @@ namespace Tests
             CloudBake.DeleteDirectory("Nested");
             Assert.False(Directory.Exists("Nested"));
 
-            TextWriter console = Console.Out;
-            StringWriter drawn = new StringWriter();
-            Console.SetOut(drawn);
-            try { AssetDatabase.Refresh(); }
-            finally { Console.SetOut(console); }
-            Assert.Contains("To-be-baked scenes:", drawn.ToString());
+            Assert.Contains("To-be-baked scenes:", Output(AssetDatabase.Refresh));
         }
     }
 }

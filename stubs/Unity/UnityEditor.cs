@@ -129,11 +129,10 @@ namespace UnityEditor
 
         internal static void SendMessage(object target, string message, params object[] args)
         {
-            MethodInfo method = target as Type == null
-                ? target.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-                : ((Type)target).GetMethod(message, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+            Type type = target as Type ?? target.GetType();
+            MethodInfo method = type.GetMethod(message, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
             if (method != null)
-                method.Invoke(target as Type == null ? target : null, args);
+                method.Invoke(method.IsStatic ? null : target, args);
         }
 
         internal static void PostprocessAllAssets()

@@ -26,9 +26,10 @@ namespace DraviVex
         public string GetProjectDriveInfo(int index)
         {
             string key = (ToolBoxStruct)(index + 1) + "=";
-            if (File.Exists(IniPath()))
+            string path = IniPath();
+            if (File.Exists(path))
             {
-                foreach (string line in File.ReadAllLines(IniPath()))
+                foreach (string line in File.ReadAllLines(path))
                 {
                     if (line.StartsWith(key))
                         return line.Substring(key.Length);
@@ -43,13 +44,14 @@ namespace DraviVex
         public void SetProjectDrive(int index, string value)
         {
             string key = (ToolBoxStruct)index + "=";
+            string path = IniPath();
             List<string> lines = new List<string>();
-            if (File.Exists(IniPath()))
-                lines.AddRange(File.ReadAllLines(IniPath()));
+            if (File.Exists(path))
+                lines.AddRange(File.ReadAllLines(path));
             lines.RemoveAll(line => line.StartsWith(key));
             lines.Add(key + value);
-            Directory.CreateDirectory(Path.GetDirectoryName(IniPath()));
-            File.WriteAllLines(IniPath(), lines);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllLines(path, lines);
         }
     }
 }
