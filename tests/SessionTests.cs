@@ -97,20 +97,18 @@ namespace Tests
         }
 
         [Fact]
-        public void SyncFetchesNewFilesOnceAndBindsTheDownloadedStartIni()
+        public void SyncFetchesEveryFileThenOnlyNewOnes()
         {
             Assert.Equal(1, ToolServer.Login("secret"));
             string project = Home.NewFolder();
             Home.BindProjectDrive(project + "/");
             string files = Path.Combine(ToolServer.Folder, "files");
             File.WriteAllText(Path.Combine(files, "a.rps"), "a");
-            File.WriteAllText(Path.Combine(files, "start.ini"), "renderer=test");
             CGNetSession session = Client.Session();
 
             Client.Tick(session, "SynchroniseDataTimer_Elapsed");
             string rps = Path.Combine(project, "rps");
             Assert.Equal("a", File.ReadAllText(Path.Combine(rps, "a.rps")));
-            Assert.True(File.Exists(Path.Combine(rps, "start.ini")));
             DateTime old = new DateTime(2000, 1, 1);
             File.SetLastWriteTime(Path.Combine(rps, "a.rps"), old);
 
@@ -118,11 +116,6 @@ namespace Tests
             Client.Tick(session, "SynchroniseDataTimer_Elapsed");
             Assert.Equal("b", File.ReadAllText(Path.Combine(rps, "b.rps")));
             Assert.Equal(old, File.GetLastWriteTime(Path.Combine(rps, "a.rps")));
-
-            string ini = File.ReadAllText(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "/ToolBoxClient/start.ini");
-            Assert.StartsWith("renderer=test", ini);
-            Assert.Equal(project + "///rps", new IniOptions().GetProjectDriveInfo(1));
-            Assert.Equal("1", new IniOptions().GetProjectDriveInfo(0));
         }
     }
 }

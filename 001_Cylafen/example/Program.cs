@@ -34,6 +34,12 @@ static class Program
             window.Repaint();
         }
         while (!GUILayout.Offers("Cloud Bake") && ++seconds < 60);
+        if (GUILayout.Offers("Cancel Bake"))
+        {
+            GUILayout.Click("Cancel Bake");
+            window.Repaint();
+            window.Repaint();
+        }
         AssetDatabase.Refresh();
     }
 }

@@ -326,7 +326,7 @@ namespace ClientSupport
                                 FilesUploadAndDownload.GetFile(corePath, eachFile.name, eachFile.id);
                             }
                         }
-                        string iniOldPath = corePath + "//start.ini";   //下载下来的对应的服务器环境启动文件
+                        string iniOldPath = corePath + "start.ini";   //下载下来的对应的服务器环境启动文件
                         string iniNewPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\ToolBoxClient\\start.ini";   //本地启动文件
                         if (File.Exists(iniOldPath))
                         {
