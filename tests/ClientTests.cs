@@ -93,9 +93,14 @@ namespace Tests
             return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
         }
 
+        // The current toast's text, read on the toast's own thread once it is shown.
+        // Under Mono a handle counts as created while its thread still builds it; InvokeRequired turns true only after.
         public static string ToastText()
         {
-            return Field<TextBox>(ClientMainPanelValue.tbMessageBox, "textBoxMessage").Text;
+            CGToolBoxForm toast = ClientMainPanelValue.tbMessageBox;
+            WaitFor(() => toast.Visible && toast.InvokeRequired);
+            TextBox text = Field<TextBox>(toast, "textBoxMessage");
+            return (string)toast.Invoke(new Func<string>(() => text.Text));
         }
 
         public static string TodaysLog(string suffix)
@@ -112,8 +117,9 @@ namespace Tests
             {
                 while (!done)
                 {
-                    foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name.Contains("MessageBox")).ToList())
-                        box.BeginInvoke(new Action(box.Close));
+                    lock (Application.OpenForms)
+                        foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name.Contains("MessageBox") && f.InvokeRequired).ToList())
+                            box.BeginInvoke(new Action(box.Close));
                     Thread.Sleep(100);
                 }
             });

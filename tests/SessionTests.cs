@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using ClientSupport;
 using DraviVex;
@@ -8,7 +10,7 @@ using Xunit;
 
 namespace Tests
 {
-    public class SessionTests
+    public class SessionTests : IDisposable
     {
         public SessionTests()
         {
@@ -16,6 +18,20 @@ namespace Tests
             ToolServer.Start();
             Home.SetLanguage("en_us");
             ClientMainPanelValue.tbMessageBox = null;
+        }
+
+        // Ends the toasts a test leaves open, their timers stopped, so that none closes a later test's toast.
+        // Dispose, not Close: under Mono a message box on another thread may leave a toast disabled, and Close skips it.
+        public void Dispose()
+        {
+            List<CGToolBoxForm> toasts;
+            lock (Application.OpenForms)
+                toasts = Application.OpenForms.OfType<CGToolBoxForm>().ToList();
+            foreach (CGToolBoxForm toast in toasts)
+            {
+                toast.aliveTimer.Enabled = false;
+                toast.Invoke(new Action(toast.Dispose));
+            }
         }
 
         [Fact]
@@ -30,7 +46,7 @@ namespace Tests
             Client.WaitFor(() => toast.IsDisposed, 7);
 
             CGToolBoxForm.Show("second");
-            Client.WaitFor(() => ClientMainPanelValue.tbMessageBox != toast && ClientMainPanelValue.tbMessageBox.Visible);
+            Client.WaitFor(() => ClientMainPanelValue.tbMessageBox != toast && ClientMainPanelValue.tbMessageBox.Visible && ClientMainPanelValue.tbMessageBox.InvokeRequired);
             CGToolBoxForm second = ClientMainPanelValue.tbMessageBox;
             Button cross = Client.Field<Button>(second, "buttonclose");
             second.Invoke(new Action(cross.PerformClick));
