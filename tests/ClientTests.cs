@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.IO.Pipes;
@@ -93,12 +94,24 @@ namespace Tests
             return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
         }
 
-        // The current toast's text, read on the toast's own thread once it is shown.
         // Under Mono a handle counts as created while its thread still builds it; InvokeRequired turns true only after.
+        public static bool Shown(Form form)
+        {
+            return form.Visible && form.InvokeRequired;
+        }
+
+        // The open forms that match, read under the lock that Mono itself takes when it adds or removes one.
+        public static List<Form> OpenForms(Func<Form, bool> match)
+        {
+            lock (Application.OpenForms)
+                return Application.OpenForms.Cast<Form>().Where(match).ToList();
+        }
+
+        // The current toast's text, read on the toast's own thread once it is shown.
         public static string ToastText()
         {
             CGToolBoxForm toast = ClientMainPanelValue.tbMessageBox;
-            WaitFor(() => toast.Visible && toast.InvokeRequired);
+            WaitFor(() => Shown(toast));
             TextBox text = Field<TextBox>(toast, "textBoxMessage");
             return (string)toast.Invoke(new Func<string>(() => text.Text));
         }
@@ -117,9 +130,8 @@ namespace Tests
             {
                 while (!done)
                 {
-                    lock (Application.OpenForms)
-                        foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name.Contains("MessageBox") && f.InvokeRequired).ToList())
-                            box.BeginInvoke(new Action(box.Close));
+                    foreach (Form box in OpenForms(f => f.GetType().Name.Contains("MessageBox") && f.InvokeRequired))
+                        box.BeginInvoke(new Action(box.Close));
                     Thread.Sleep(100);
                 }
             });

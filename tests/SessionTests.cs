@@ -1,7 +1,5 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Windows.Forms;
 using ClientSupport;
 using DraviVex;
@@ -24,10 +22,7 @@ namespace Tests
         // Dispose, not Close: under Mono a message box on another thread may leave a toast disabled, and Close skips it.
         public void Dispose()
         {
-            List<CGToolBoxForm> toasts;
-            lock (Application.OpenForms)
-                toasts = Application.OpenForms.OfType<CGToolBoxForm>().ToList();
-            foreach (CGToolBoxForm toast in toasts)
+            foreach (CGToolBoxForm toast in Client.OpenForms(f => f is CGToolBoxForm))
             {
                 toast.aliveTimer.Enabled = false;
                 toast.Invoke(new Action(toast.Dispose));
@@ -46,7 +41,7 @@ namespace Tests
             Client.WaitFor(() => toast.IsDisposed, 7);
 
             CGToolBoxForm.Show("second");
-            Client.WaitFor(() => ClientMainPanelValue.tbMessageBox != toast && ClientMainPanelValue.tbMessageBox.Visible && ClientMainPanelValue.tbMessageBox.InvokeRequired);
+            Client.WaitFor(() => ClientMainPanelValue.tbMessageBox != toast && Client.Shown(ClientMainPanelValue.tbMessageBox));
             CGToolBoxForm second = ClientMainPanelValue.tbMessageBox;
             Button cross = Client.Field<Button>(second, "buttonclose");
             second.Invoke(new Action(cross.PerformClick));
