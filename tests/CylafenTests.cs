@@ -14,16 +14,18 @@ namespace Tests
     {
         const string G = "0000000000000000000000000000000";
 
-        // A small Unity project: Main references a material, which references a texture, and the
-        // lighting data of an earlier bake in Main's output folder.
+        // A small Unity project: Main references a material, which references a texture, a material
+        // beside it whose name starts with its own, and the lighting data of an earlier bake in
+        // Main's output folder.
         public CylafenTests()
         {
             string project = Home.NewFolder();
             Directory.SetCurrentDirectory(project);
-            Asset("Assets/Scenes/Main.unity", "1", "m_Materials: [{fileID: 2100000, guid: " + G + "2, type: 2}]\nm_LightingDataAsset: {fileID: 0, guid: " + G + "4, type: 2}");
+            Asset("Assets/Scenes/Main.unity", "1", "m_Materials: [{fileID: 2100000, guid: " + G + "2, type: 2}, {fileID: 2100000, guid: " + G + "7, type: 2}]\nm_LightingDataAsset: {fileID: 0, guid: " + G + "4, type: 2}");
             Asset("Assets/Scenes/Lights.unity", "5", "");
             Asset("Assets/Materials/Wood.mat", "2", "m_MainTex: {fileID: 2800000, guid: " + G + "3, type: 3}");
             Asset("Assets/Textures/Wood.png", "3", "");
+            Asset("Assets/Scenes/MainHall.mat", "7", "");
             Asset("Assets/Scenes/Main/LightingData.asset", "4", "");
             File.WriteAllText("Assets/Scenes/Main.meta", "guid: " + G + "6");
 
@@ -39,14 +41,14 @@ namespace Tests
             File.WriteAllText(path + ".meta", "guid: " + G + guid);
         }
 
-        // What the action writes to standard output.
-        static string Output(Action action)
+        // What the action writes to standard output (with errors: to standard error).
+        static string Output(Action action, bool errors = false)
         {
-            TextWriter console = Console.Out;
+            TextWriter output = Console.Out, error = Console.Error;
             StringWriter written = new StringWriter();
-            Console.SetOut(written);
+            if (errors) Console.SetError(written); else Console.SetOut(written);
             try { action(); }
-            finally { Console.SetOut(console); }
+            finally { Console.SetOut(output); Console.SetError(error); }
             return written.ToString();
         }
 
@@ -74,7 +76,8 @@ namespace Tests
         public void UntitledOrDirtySceneShowsTheErrorAndNoBakeButton()
         {
             EditorSceneManager.OpenScene("Assets/Scenes/NotSaved.unity", OpenSceneMode.Additive);
-            string drawn = Draw();
+            string drawn = null;
+            Assert.Equal("", Output(() => drawn = Draw(), true));
             Assert.Contains("Error: Please save the Untitled scene before baking.", drawn);
             Assert.DoesNotContain("Cloud Bake", drawn);
 
@@ -92,7 +95,7 @@ namespace Tests
             try { BakeUntilOffered(); }
             finally { service.Stop(); }
 
-            Assert.Equal(new[] { "Assets/Scenes/Main.unity", "Assets/Scenes/Main.unity.meta", "Assets/Materials/Wood.mat", "Assets/Materials/Wood.mat.meta", "Assets/Textures/Wood.png", "Assets/Textures/Wood.png.meta" },
+            Assert.Equal(new[] { "Assets/Scenes/Main.unity", "Assets/Scenes/Main.unity.meta", "Assets/Materials/Wood.mat", "Assets/Materials/Wood.mat.meta", "Assets/Scenes/MainHall.mat", "Assets/Scenes/MainHall.mat.meta", "Assets/Textures/Wood.png", "Assets/Textures/Wood.png.meta" },
                 File.ReadAllLines("Assets/Scenes/Main/BakeResult.txt"));
             Assert.False(File.Exists("Assets/Scenes/Main/LightingData.asset"));
             Assert.False(File.Exists("Assets/Scenes/Main.meta"));
@@ -102,6 +105,9 @@ namespace Tests
         [Fact]
         public void CancelOrNoServiceOffersCloudBakeAgain()
         {
+            Assert.Contains("Cylafen SocketException: System.Net.Sockets.SocketException", Output(BakeUntilOffered, true));
+            Assert.True(File.Exists("Assets/Scenes/Main/LightingData.asset"));
+
             TcpListener silentService = new TcpListener(IPAddress.Loopback, 15678);
             silentService.Start();
             try
@@ -120,13 +126,6 @@ namespace Tests
                 Assert.False(File.Exists("done.txt"));
             }
             finally { silentService.Stop(); }
-
-            TextWriter errors = Console.Error;
-            StringWriter logged = new StringWriter();
-            Console.SetError(logged);
-            try { BakeUntilOffered(); }
-            finally { Console.SetError(errors); }
-            Assert.Contains("Cylafen SocketException: System.Net.Sockets.SocketException", logged.ToString());
         }
 
         [Fact]

@@ -64,7 +64,10 @@ namespace Cylafen
             // While any scene is untitled or dirty, the scene list and bake buttons are not drawn
             // at all.
             if (foundUntitled || dirtyExist)
+            {
+                EditorGUILayout.EndVertical();
                 return;
+            }
 
             EditorGUILayout.LabelField("Active scene:", SceneManager.GetActiveScene().name);
             if (EditorSceneManager.loadedSceneCount > 1)
@@ -142,16 +145,6 @@ namespace Cylafen
             // the service writes its results and done.txt here.
             s_lastBakeCmd.outTempFolder = s_lastBakeCmd.ProjectRoot + "/Temp/Valroro-" + System.Guid.NewGuid().ToString();
 
-            // The scene's same-named folder (its lightmap output) is removed before baking so only
-            // results copied back from the service end up there; its .meta goes with it so the
-            // editor does not keep a stale folder entry.
-            string baseFolder = s_lastBakeCmd.ProjectRoot + "/" + Path.ChangeExtension(s_lastBakeCmd.loadedScenes[0], null);
-            if (Directory.Exists(baseFolder))
-            {
-                Debug.Log("WaitUntilBakingIsDone - Delete " + baseFolder);
-                DeleteDirectory(baseFolder);
-                File.Delete(baseFolder + ".meta");
-            }
             Directory.CreateDirectory(s_lastBakeCmd.outTempFolder);
 
             string jsonMsg = JsonUtility.ToJson(s_lastBakeCmd);
@@ -171,8 +164,19 @@ namespace Cylafen
                 //소켓 종료
                 client.Close();
 
+                // Once the service has the command, the scene's same-named folder (its lightmap
+                // output) is removed so only results copied back from the service end up there; its
+                // .meta goes with it so the editor does not keep a stale folder entry.
+                string baseFolder = s_lastBakeCmd.ProjectRoot + "/" + Path.ChangeExtension(s_lastBakeCmd.loadedScenes[0], null);
+                if (Directory.Exists(baseFolder))
+                {
+                    Debug.Log("WaitUntilBakingIsDone - Delete " + baseFolder);
+                    DeleteDirectory(baseFolder);
+                    File.Delete(baseFolder + ".meta");
+                }
+
                 var t = new Thread(WaitUntilBakingIsDone);
-                t.Start();
+                t.Start(s_lastBakeCmd);
             }
             catch (SocketException e)
             {
@@ -184,26 +188,28 @@ namespace Cylafen
         }
 
         /// <summary>
-        /// Runs on a worker thread and polls once per second for done.txt. It stops when the marker
-        /// appears or when s_lastBakeCmd is set to null, which is how Cancel Bake ends the wait.
+        /// Runs on a worker thread and polls once per second for done.txt of the command it is handed.
+        /// It stops when the marker appears or when s_lastBakeCmd no longer holds that command, which
+        /// is how Cancel Bake (setting it to null) ends the wait.
         /// </summary>
         static void WaitUntilBakingIsDone(object data)
         {
+            BakeCommand bakeCmd = (BakeCommand)data;
             while (true)
             {
-                if (s_lastBakeCmd == null)
+                if (s_lastBakeCmd != bakeCmd)
                     break;
 
-                var donePath = s_lastBakeCmd.outTempFolder + "/done.txt";
+                var donePath = bakeCmd.outTempFolder + "/done.txt";
                 // done.txt is copied into the project root along with the results because the
                 // whole folder is copied.
                 if (File.Exists(donePath))
                 {
                     Debug.Log("WaitUntilBakingIsDone - see done.txt");
-                    Debug.Log("WaitUntilBakingIsDone - Copy " + s_lastBakeCmd.outTempFolder + ", " + s_lastBakeCmd.ProjectRoot);
+                    Debug.Log("WaitUntilBakingIsDone - Copy " + bakeCmd.outTempFolder + ", " + bakeCmd.ProjectRoot);
                     // The temp folder mirrors the project layout, so copying it onto the project
                     // root places each baked file at its project path, overwriting existing files.
-                    DirectoryCopy(s_lastBakeCmd.outTempFolder, s_lastBakeCmd.ProjectRoot, true);
+                    DirectoryCopy(bakeCmd.outTempFolder, bakeCmd.ProjectRoot, true);
                     s_lastBakeCmd = null;
                     break;
                 }
@@ -224,7 +230,7 @@ namespace Cylafen
                 // Skips assets stored under the active scene's own folder (its previous bake
                 // output) while keeping the .unity file itself, so old results are not sent back
                 // to be rebaked.
-                if (assetPath.StartsWith(sceneNoExtension) && !assetPath.EndsWith(".unity"))
+                if (assetPath.StartsWith(sceneNoExtension + "/") && !assetPath.EndsWith(".unity"))
                     continue;
 
                 ret.Add(assetPath);

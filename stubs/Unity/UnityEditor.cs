@@ -46,12 +46,16 @@ namespace UnityEditor
 
     public static class EditorGUILayout
     {
+        internal static int openGroups;    // layout groups begun and not yet ended in this draw
+
         public static void BeginVertical()
         {
+            openGroups++;
         }
 
         public static void EndVertical()
         {
+            openGroups--;
         }
 
         public static void HelpBox(string message, MessageType type)
@@ -86,11 +90,15 @@ namespace UnityEditor
             return window;
         }
 
-        // Draws the window now: its OnGUI writes what it draws to standard output.
+        // Draws the window now: its OnGUI writes what it draws to standard output; a layout group
+        // left open or ended twice is logged as an error, as the editor does.
         public void Repaint()
         {
             GUILayout.NewDraw();
+            EditorGUILayout.openGroups = 0;
             EditorApplication.SendMessage(this, "OnGUI");
+            if (EditorGUILayout.openGroups != 0)
+                Debug.LogError("GUI layout mismatch in " + GetType().Name + ": every Begin needs its End");
         }
     }
 
