@@ -122,40 +122,66 @@ namespace Tests
             return File.ReadAllText(Path.Combine(LogRecord.logPath, now.Year + "-" + now.Month + "-" + now.Day + "_" + suffix));
         }
 
-        // Presses OK on every message box shown while the action runs.
-        public static void AnswerMessageBoxes(Action action)
+        // Presses OK on every message box shown while the action runs; how many there were.
+        public static int AnswerMessageBoxes(Action action)
         {
             bool done = false;
+            HashSet<Form> answered = new HashSet<Form>();
             Thread closer = new Thread(() =>
             {
                 while (!done)
                 {
                     foreach (Form box in OpenForms(f => f.GetType().Name.Contains("MessageBox") && f.InvokeRequired))
+                    {
+                        answered.Add(box);
                         box.BeginInvoke(new Action(box.Close));
+                    }
                     Thread.Sleep(100);
                 }
             });
             closer.Start();
             try { action(); }
             finally { done = true; closer.Join(); }
+            return answered.Count;
         }
 
         // The plugin's side of the pipe: a two-byte length, then UTF-16 text, each way.
-        public static string AskPipe(string request)
+        public static byte[] Frame(string request)
+        {
+            byte[] data = Encoding.Unicode.GetBytes(request);
+            return new[] { (byte)(data.Length / 256), (byte)(data.Length & 255) }.Concat(data).ToArray();
+        }
+
+        static NamedPipeClientStream ConnectPipe()
         {
             Thread.Sleep(300);    // the server re-creates its pipe after each answer
-            using (NamedPipeClientStream pipe = new NamedPipeClientStream(".", "Clientpipe", PipeDirection.InOut))
+            NamedPipeClientStream pipe = new NamedPipeClientStream(".", "Clientpipe", PipeDirection.InOut);
+            pipe.Connect(20000);    // the client may still be starting
+            return pipe;
+        }
+
+        // With a pause, the request arrives in two parts.
+        public static string AskPipe(string request, int pause = 0)
+        {
+            using (NamedPipeClientStream pipe = ConnectPipe())
             {
-                pipe.Connect(20000);    // the client may still be starting
-                byte[] data = Encoding.Unicode.GetBytes(request);
-                pipe.Write(new[] { (byte)(data.Length / 256), (byte)(data.Length & 255) }, 0, 2);
-                pipe.Write(data, 0, data.Length);
+                byte[] data = Frame(request);
+                pipe.Write(data, 0, data.Length / 2);
+                Thread.Sleep(pause);
+                pipe.Write(data, data.Length / 2, data.Length - data.Length / 2);
                 int length = pipe.ReadByte() * 256 + pipe.ReadByte();
                 byte[] answer = new byte[length];
                 for (int read = 0; read < length; )
                     read += pipe.Read(answer, read, length - read);
                 return Encoding.Unicode.GetString(answer);
             }
+        }
+
+        // A plugin that sends these bytes and hangs up without waiting for the answer.
+        public static void HangUpPipe(byte[] sent)
+        {
+            using (NamedPipeClientStream pipe = ConnectPipe())
+                pipe.Write(sent, 0, sent.Length);
         }
 
         // The client as a user starts it: it logs in and serves the pipe.
@@ -201,10 +227,14 @@ namespace Tests
             Process client = Client.StartClient();
             try
             {
-                Assert.Equal("noright", Client.AskPipe("{\"code\":1,\"content\":" + ClientSupport.StringAndJsonConvert.StructToJson(Client.ScriptRequestJson()) + "}"));
+                string scriptRequest = "{\"code\":1,\"content\":" + ClientSupport.StringAndJsonConvert.StructToJson(Client.ScriptRequestJson()) + "}";
+                Assert.Equal("noright", Client.AskPipe(scriptRequest));
+                // A plugin that hangs up before its request, or before the answer: the client serves on.
+                Client.HangUpPipe(new byte[0]);
+                Client.HangUpPipe(Client.Frame(scriptRequest));
                 Assert.Contains("render teapot", Client.AskPipe("{\"code\":2,\"content\":\"render teapot\"}"));
                 ToolServer.LoginElsewhere();
-                Assert.Equal("0", Client.AskPipe("{\"code\":1,\"content\":" + ClientSupport.StringAndJsonConvert.StructToJson(Client.ScriptRequestJson()) + "}"));
+                Assert.Equal("0", Client.AskPipe(scriptRequest));
             }
             finally
             {
@@ -216,7 +246,8 @@ namespace Tests
             Thread older = new Thread(ToolBoxClient.PipeWork.WaitData);
             older.IsBackground = true;
             older.Start();
-            Assert.Equal("noright", Client.AskPipe("10000001:2020:1:0"));
+            Assert.Equal("noright", Client.AskPipe("10000001:2020:1:0", 500));
+            Client.HangUpPipe(Client.Frame("10000001:2020:1:0"));
             Assert.Equal("0", Client.AskPipe("10000001:2020"));
         }
 

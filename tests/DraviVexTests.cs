@@ -107,6 +107,11 @@ namespace Tests
             Home.SetLanguage("zh_cn");
             Assert.Equal("小工具", MulitLanguage.GetTextInMax("Tools"));
             Assert.Equal("error", new MulitLanguage().GetText("NoSuchKey"));
+
+            // Before the installer writes the value: Chinese, and no message box.
+            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\\Valroro\\dravivexs\\Settings", true))
+                key.DeleteValue("Language");
+            Assert.Equal(0, Client.AnswerMessageBoxes(() => Assert.Equal("小工具", new MulitLanguage().GetText("Tools"))));
         }
 
         [Fact]
@@ -119,9 +124,17 @@ namespace Tests
                 Assert.Equal("en-US", Thread.CurrentThread.CurrentUICulture.Name);
                 Assert.Equal("en-US", SwitchLanguage.DefaultLanguage);
 
+                // A form with a control and a menu whose submenu holds a separator.
                 LocalizedForm form = new LocalizedForm();
-                SwitchLanguage.LoadLanguage(form, typeof(LocalizedForm));
-                Assert.Equal("Localized title", form.Text);
+                Label label = new Label { Name = "label" };
+                ToolStripMenuItem file = new ToolStripMenuItem { Name = "file" }, open = new ToolStripMenuItem { Name = "open" };
+                file.DropDownItems.AddRange(new ToolStripItem[] { open, new ToolStripSeparator() });
+                MenuStrip menu = new MenuStrip { Name = "menu" };
+                menu.Items.Add(file);
+                form.Controls.AddRange(new Control[] { label, menu });
+
+                Assert.Equal(0, Client.AnswerMessageBoxes(() => SwitchLanguage.LoadLanguage(form, typeof(LocalizedForm))));
+                Assert.Equal(new[] { "Localized title", "Localized label", "Localized open" }, new[] { form.Text, label.Text, open.Text });
             }
             finally
             {

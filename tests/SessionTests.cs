@@ -85,6 +85,7 @@ namespace Tests
                 session.enableAutoReloginTimer(false);
             });
             Assert.Null(ClientMainPanelValue.mainPanel);
+            Assert.True(ui.Join(5000), "the main window's message loop did not end");
         }
 
         [Fact]

@@ -122,9 +122,9 @@ namespace ClientSupport
         {
             if (win != null)
             {
-                win.Dispose();
+                MessageBox.Show("您的账号已异常离线，可能是异地登录，请重新登录！", "sorry");    //先提示再关闭主窗口，关闭后消息循环即结束
                 win.Close();
-                MessageBox.Show("您的账号已异常离线，可能是异地登录，请重新登录！", "sorry");
+                win.Dispose();
             }      
         }
         private void default_exception_offline()

@@ -15,82 +15,90 @@ namespace ClientSupport
 
         public static void WaitData()
         {
-            //接收到来自浏览器的指令
-            try
+            while (true)
             {
-                NamedPipeServerStream pipeServer =
-                    new NamedPipeServerStream("Clientpipe", PipeDirection.InOut, 10);
-
-                // Wait for a client to connect
-                pipeServer.WaitForConnection();
-
-                pipeServer.ReadMode = PipeTransmissionMode.Byte;
-
-                StreamString ss = new StreamString(pipeServer);
-                request = ss.ReadString();
-                LogRecord.WriteInfo("收到插件请求：");
-
-                if (request != null)
+                //接收到来自浏览器的指令
+                NamedPipeServerStream pipeServer = null;
+                try
                 {
-                    string str = request;
+                    pipeServer =
+                        new NamedPipeServerStream("Clientpipe", PipeDirection.InOut, 10);
 
-                    //进行解析
-                    JsonAnalysis jsonAnalysis = new JsonAnalysis(str);
-                    string strCode = jsonAnalysis.getStringValue("code");
-                    int pipeWorkCode = Int32.Parse(strCode);
-                    LogRecord.WriteInfo("准备向服务器发送请求");
+                    // Wait for a client to connect
+                    pipeServer.WaitForConnection();
 
+                    pipeServer.ReadMode = PipeTransmissionMode.Byte;
 
-                    if (pipeWorkCode == 1)
+                    StreamString ss = new StreamString(pipeServer);
+                    request = ss.ReadString();
+                    LogRecord.WriteInfo("收到插件请求：");
+
+                    if (request != null)
                     {
-                        //向表单处理后台发送请求
-                        string requestInfo = jsonAnalysis.getStringValue("content");
-                        HttpService submitRequestResponse = new HttpService(HttpService.HttpService_MsRequestAddress, requestInfo,
-                            HttpService.HttpServiceCode);
-                        result = submitRequestResponse.result;
-                    }
-                    else if (pipeWorkCode == 2)
-                    {
-                        //向功能函数处理后台发送请求
-                        string requestInfo = jsonAnalysis.getStringValue("content");
-                        ToolBoxHttpRequest functionRequest = new ToolBoxHttpRequest(HttpService.HttpService_FunctionRequestAddress, requestInfo);
-                        result = functionRequest.getResult();
+                        string str = request;
+
+                        //进行解析
+                        JsonAnalysis jsonAnalysis = new JsonAnalysis(str);
+                        string strCode = jsonAnalysis.getStringValue("code");
+                        int pipeWorkCode = Int32.Parse(strCode);
+                        LogRecord.WriteInfo("准备向服务器发送请求");
+
+
+                        if (pipeWorkCode == 1)
+                        {
+                            //向表单处理后台发送请求
+                            string requestInfo = jsonAnalysis.getStringValue("content");
+                            HttpService submitRequestResponse = new HttpService(HttpService.HttpService_MsRequestAddress, requestInfo,
+                                HttpService.HttpServiceCode);
+                            result = submitRequestResponse.result;
+                        }
+                        else if (pipeWorkCode == 2)
+                        {
+                            //向功能函数处理后台发送请求
+                            string requestInfo = jsonAnalysis.getStringValue("content");
+                            ToolBoxHttpRequest functionRequest = new ToolBoxHttpRequest(HttpService.HttpService_FunctionRequestAddress, requestInfo);
+                            result = functionRequest.getResult();
                       
-                    }
-                    else
-                    {
-                        
-                    }
+                        }
+                        else
+                        {
+                            result = null;
+                        }
                  
 
 
 
 
-                }
-                else
-                {
-                    result = "1";
-                }
+                    }
+                    else
+                    {
+                        result = "1";
+                    }
 
-                if (result != "" && result != null)
-                {
-                    LogRecord.WriteInfo("收到服务器响应");
-                    ss.WriteString(result);
-                }
-                else
-                {
-                    LogRecord.WriteInfo("收到服务器响应,但是有异常");
+                    if (result != "" && result != null)
+                    {
+                        LogRecord.WriteInfo("收到服务器响应");
+                        ss.WriteString(result);
+                    }
+                    else
+                    {
+                        LogRecord.WriteInfo("收到服务器响应,但是有异常");
                    
-                    ss.WriteString("0");
-                }               
-                ss.Close();
-                pipeServer.Close();
-                WaitData();
-            }
-            catch (System.IO.IOException e) {
-                LogRecord.WriteLogTxt(e);
-            }
+                        ss.WriteString("0");
+                    }               
+                    ss.Close();
+                }
+                catch (System.IO.IOException e) {
+                    LogRecord.WriteLogTxt(e);
+                }
+                finally
+                {
+                    //每个请求之后关闭管道，再等待下一个请求
+                    if (pipeServer != null)
+                        pipeServer.Close();
+                }
 
+            }
         }
 
 
@@ -116,10 +124,19 @@ namespace ClientSupport
 
                     len = ioStream.ReadByte() * 256;
                     len += ioStream.ReadByte();
+                    if (len < 0)
+                        return null;    //长度字节之前管道已关闭
 
-                    //len是读取的字符串的长度  获得请求
+                    //len是读取的字符串的长度  获得请求，可能分几次到达
                     byte[] inBuffer = new byte[len];
-                    ioStream.Read(inBuffer, 0, len);
+                    int read = 0;
+                    while (read < len)
+                    {
+                        int count = ioStream.Read(inBuffer, read, len - read);
+                        if (count == 0)
+                            return null;    //请求未读完管道已关闭
+                        read += count;
+                    }
 
                     return streamEncoding.GetString(inBuffer);
                 }

@@ -175,7 +175,7 @@ namespace DraviVex
             try
             {
                 OpenFileDialog fbd = new OpenFileDialog();
-                fbd.Filter = "All Image Files|*.bmp;*.ico;*.gif;*.jpeg;*.jpg;*.png;*.tif;*.tiff|Windows Bitmap(*.bmp)|*.bmp|Windows Icon(*.ico)|*.ico|Graphics Interchange Format (*.gif)|(*.gif)|JPEG File Interchange Format (*.jpg)|*.jpg;*.jpeg|Portable Network Graphics (*.png)|*.png|Tag Image File Format (*.tif)|*.tif;*.tiff";
+                fbd.Filter = "All Image Files|*.bmp;*.ico;*.gif;*.jpeg;*.jpg;*.png;*.tif;*.tiff|Windows Bitmap(*.bmp)|*.bmp|Windows Icon(*.ico)|*.ico|Graphics Interchange Format (*.gif)|*.gif|JPEG File Interchange Format (*.jpg)|*.jpg;*.jpeg|Portable Network Graphics (*.png)|*.png|Tag Image File Format (*.tif)|*.tif;*.tiff";
                 if (fbd.ShowDialog() == DialogResult.OK)
                     pathstr = fbd.FileName;
             }
@@ -244,6 +244,7 @@ namespace DraviVex
                 fbd.Multiselect = true;//多选
                 if (fbd.ShowDialog() == DialogResult.OK)
                 {
+                    Array.Resize(ref pathstr, Math.Max(pathstr.Length, fbd.FileNames.Length));    //多于100个文件时放得下全部
                     for (int i = 0; i < fbd.FileNames.Length; i++)
                     {
                         pathstr[i] = fbd.FileNames[i].ToString();
@@ -292,6 +293,7 @@ namespace DraviVex
                 fbd.Multiselect = true;//多选
                 if (fbd.ShowDialog() == DialogResult.OK)
                 {
+                    Array.Resize(ref pathstr, Math.Max(pathstr.Length, fbd.FileNames.Length));    //多于100个文件时放得下全部
                     for (int i = 0; i < fbd.FileNames.Length; i++)
                     {
                         pathstr[i] = fbd.FileNames[i].ToString();
@@ -494,7 +496,7 @@ namespace DraviVex
             IniOptions iniOptions = new IniOptions();
 
             string diskName = null;
-            string tmpDrivename = null;
+            string tmpDrivename = "C";    //没有其他本地磁盘时使用C盘
             string tmpInfo = null;
             string ProjectDrive = null;
 
@@ -513,7 +515,7 @@ namespace DraviVex
                         {
                             diskName = disks["Name"].ToString().Substring(0, 1);
 
-                            if (diskName != "C")
+                            if (diskName != "C" && Convert.ToInt32(disks["DriveType"]) == 3)    //3：本地磁盘
                             {
                                 tmpDrivename = diskName;
                                 break;
@@ -549,7 +551,7 @@ namespace DraviVex
                     {
                         diskName = disks["Name"].ToString().Substring(0, 1);
 
-                        if (diskName != "C")
+                        if (diskName != "C" && Convert.ToInt32(disks["DriveType"]) == 3)    //3：本地磁盘
                         {
                             tmpDrivename = diskName;
                             break;

@@ -27,9 +27,10 @@ namespace DraviVex
         private void MaxGroupBox_Paint(object sender, System.Windows.Forms.PaintEventArgs e)
         {
             Pen _linePen = new Pen(Color.FromArgb(17, 17, 17));
+            SolidBrush _textBrush = new SolidBrush(Color.Red);
 
              e.Graphics.Clear(this.BackColor);
-                    e.Graphics.DrawString(this.Text, this.Font, new SolidBrush(Color.Red), 10, 1);
+                    e.Graphics.DrawString(this.Text, this.Font, _textBrush, 10, 1);
                     e.Graphics.DrawLine(_linePen, 1, 7, 8, 7);
 
                     e.Graphics.DrawLine(_linePen, e.Graphics.MeasureString(this.Text, this.Font).Width + 8, 7, this.Width - 2, 7);
@@ -37,6 +38,8 @@ namespace DraviVex
                     e.Graphics.DrawLine(_linePen, 1, 7, 1, this.Height - 2);
                     e.Graphics.DrawLine(_linePen, 1, this.Height - 2, this.Width - 2, this.Height - 2);
                     e.Graphics.DrawLine(_linePen, this.Width - 2, 7, this.Width - 2, this.Height - 2);
+                    _linePen.Dispose();
+                    _textBrush.Dispose();
 
         }
 

@@ -85,8 +85,8 @@ namespace DraviVex
                 string strResult = "";
                 RegistryKey reg = Registry.CurrentUser;
                 string key = @"SOFTWARE\\Valroro\\dravivexs\\Settings";
-                RegistryKey run = reg.OpenSubKey(key, true);
-                strResult = run.GetValue("Language").ToString();
+                using (RegistryKey run = reg.OpenSubKey(key, true))
+                    strResult = Convert.ToString(run?.GetValue("Language"));    //没有该项时为""，使用中文
                 if (strResult == "zh_cn")
                 {
                     return 0;

@@ -45,16 +45,14 @@ namespace DraviVex
                 MenuStrip ms = (MenuStrip)control;
                 if (ms.Items.Count > 0)
                 {
-                    foreach (ToolStripMenuItem tsmi in ms.Items)
+                    foreach (ToolStripItem tsmi in ms.Items)
                     {
-                        MessageBox.Show(tsmi.Name);
-                        Loading(tsmi, resources);
+                        Loading(tsmi as ToolStripMenuItem, resources);
                     }
                 }
             }
             foreach (Control con in control.Controls)
             {
-                MessageBox.Show(con.Name);
                 resources.ApplyResources(con, con.Name);
                 Loading(con, resources);
             }
@@ -73,9 +71,9 @@ namespace DraviVex
                 ToolStripMenuItem tsmi = item;
                 if (tsmi.DropDownItems.Count > 0)
                 {
-                    foreach (ToolStripMenuItem items in tsmi.DropDownItems)
+                    foreach (ToolStripItem items in tsmi.DropDownItems)
                     {
-                        Loading(items, resources);
+                        Loading(items as ToolStripMenuItem, resources);    //分隔符等非菜单项为null，跳过
                     }
                 }
             }
