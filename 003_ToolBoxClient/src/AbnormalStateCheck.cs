@@ -8,7 +8,7 @@ namespace ToolBoxClient
     {
         public static bool checkabnormalExit;
         public delegate void CallBackDelegate();
-        public void CheckIfAbmormalExit()
+        public void CheckIfAbnormalExit()
         {
             while(!checkabnormalExit)
             {
@@ -19,9 +19,9 @@ namespace ToolBoxClient
         }
         private void abnormalOffline()
         {
-            if (!ClientMainPanel.abnomalState)
+            if (!ClientMainPanel.abnormalState)
             {
-                ClientMainPanel.abnomalState = true;
+                ClientMainPanel.abnormalState = true;
                 MessageBox.Show("您的账号已异地登录，请重新登录！", "sorry");
                 Environment.Exit(0);
             }

@@ -31,7 +31,7 @@ namespace ToolBoxClient
 
                 // 在线验证请求选项
                 case 3:
-                    this.GetOnlieState();
+                    this.GetOnlineState();
                     break;
 
                 case 5:
@@ -46,24 +46,24 @@ namespace ToolBoxClient
         // 从json中取出返回提示信息
         public void GetLoginResult()
         {
-            LoginMessage loginMessage = StringAndJsonConvert.LoginResultJsonToString(_httpResponse);
+            LoginMessage loginMessage = StringAndJsonConvert.LoginResultJsonToStruct(_httpResponse);
             _httpResponse = loginMessage.login_message;
         }
 
         // 从json中取出脚本响应
         public void GetServiceResult()
         {
-            RequestResponseMessage reqresMessageStruct = StringAndJsonConvert.RequestResponseJsonToString(_httpResponse);
+            RequestResponseMessage reqresMessageStruct = StringAndJsonConvert.RequestResponseJsonToStruct(_httpResponse);
             string online = reqresMessageStruct.onlineState;
             string right = reqresMessageStruct.usingRight;
             if ("1" == online)
             {
                 if ("1" == right)
                 {
-                    string MD5Fromserve = reqresMessageStruct.MD5;
+                    string MD5FromServer = reqresMessageStruct.MD5;
                     _httpResponse = reqresMessageStruct.ms_message;
                     string MD5CheckLocal = EncryptOption.Hash_MD5_32(_httpResponse, false);
-                    if (MD5Fromserve.Equals(MD5CheckLocal))
+                    if (MD5FromServer.Equals(MD5CheckLocal))
                     {
                         string KEY = ClientSupport.Support.GetDecryptWords();
                         _httpResponse = EncryptOption.Decrypt(_httpResponse, KEY);
@@ -87,9 +87,9 @@ namespace ToolBoxClient
         }
 
         // 从json中取出在线验证是否合法
-        public void GetOnlieState()
+        public void GetOnlineState()
         {
-            RequestResponseMessage reqresMessageStruct = StringAndJsonConvert.RequestResponseJsonToString(_httpResponse);
+            RequestResponseMessage reqresMessageStruct = StringAndJsonConvert.RequestResponseJsonToStruct(_httpResponse);
             string online = reqresMessageStruct.onlineState;
             if ("1".Equals(online))
             {

@@ -80,12 +80,12 @@ namespace ToolBoxClient
             string logFilePath = rootPath + @"\ToolBoxClient";
             string fileName = DateTime.Now.Year + "-" + DateTime.Now.Month + "-" + DateTime.Now.Day + "_" + "ClientErrLog.log";
             string filePath = Path.Combine(logFilePath , fileName);
-            FileInfo dirInfo = new FileInfo(filePath); //声明一个文件结构，并赋值为Log路径
-            if (!dirInfo.Exists) //如果不存在改路径
+            FileInfo fileInfo = new FileInfo(filePath); //声明一个文件结构，并赋值为Log路径
+            if (!fileInfo.Exists) //如果不存在改路径
             {
                 FileStream fs = File.Create(filePath); //创建文件
                 fs.Close(); //记得关闭流呀
-                dirInfo = new FileInfo(filePath);
+                fileInfo = new FileInfo(filePath);
             }
             StreamWriter sr = new StreamWriter(filePath, true);//创建一个 StreamWriter的实例，用来 append 内容到 text 文件中.   
             sr.WriteLine("当前时间：" + DateTime.Now.ToString());

@@ -33,7 +33,7 @@ namespace ToolBoxClient
             Thread pipeThread = new Thread(ClientSupport.PipeWork.WaitData);
             pipeThread.IsBackground = true;
             pipeThread.Start();
-            Thread abnormalThread = new Thread(new AbnormalStateCheck().CheckIfAbmormalExit);
+            Thread abnormalThread = new Thread(new AbnormalStateCheck().CheckIfAbnormalExit);
             abnormalThread.IsBackground = true;
             abnormalThread.Start();
 

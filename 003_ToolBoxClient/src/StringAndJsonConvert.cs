@@ -20,7 +20,7 @@ namespace ToolBoxClient
         }
 
         // 登陆结果响应解析
-        public static LoginMessage LoginResultJsonToString(string logInfo)
+        public static LoginMessage LoginResultJsonToStruct(string logInfo)
         {
             
             JavaScriptSerializer jss = new JavaScriptSerializer();
@@ -29,7 +29,7 @@ namespace ToolBoxClient
         }
 
         // 脚本请求响应解析
-        public static RequestResponseMessage RequestResponseJsonToString(string requestResponseInfo)
+        public static RequestResponseMessage RequestResponseJsonToStruct(string requestResponseInfo)
         {
             JavaScriptSerializer jss = new JavaScriptSerializer();
             RequestResponseMessage requestResponseMessage = new RequestResponseMessage();

@@ -161,9 +161,9 @@ namespace ClientSupport
             if (ToolBoxHttpService.timeoutTimes < 10)
             {
                 // 构造请求数据
-                ScriptRequest requestParmas = new ScriptRequest();
-                requestParmas.msNumber = "00000000";
-                string requestContent = StringAndJsonConvert.StructToJson(requestParmas);
+                ScriptRequest requestParams = new ScriptRequest();
+                requestParams.msNumber = "00000000";
+                string requestContent = StringAndJsonConvert.StructToJson(requestParams);
                 HttpService http = new HttpService(HttpService.HttpService_LogaliveAddress, requestContent, HttpService.HttpAliveCode);
                 string result = http.result;
                 if (result != null && result != "")
@@ -208,9 +208,9 @@ namespace ClientSupport
                 ToolBoxHttpRequest request = new ToolBoxHttpRequest(HttpService.HttpService_GetNotice);
                 string result = request.getResult();
                 JsonAnalysis js = new JsonAnalysis(result);
-                string stts = js.getStringValue("status");
-                int stt = int.Parse(stts);
-                if (stt == 0)
+                string statusText = js.getStringValue("status");
+                int status = int.Parse(statusText);
+                if (status == 0)
                 {
                     string _id = js.getStringValueSecond("data", "id");
                     content = js.getStringValueSecond("data", "content");
@@ -264,7 +264,7 @@ namespace ClientSupport
         /// </summary>
         /// <param name="file"></param>
         /// <returns></returns>
-        public static string GetHashCode(string file)
+        public static string GetFileHash(string file)
         {
             using (FileStream fs = File.OpenRead(file))
             {
@@ -315,8 +315,8 @@ namespace ClientSupport
                             foreach (FileInfo localFile in dirInfo.GetFiles())
                             {
                                 LogRecord.WriteInfo(eachFile.hash);
-                                LogRecord.WriteInfo(GetHashCode(corePath + "//" + localFile.Name));
-                                if (eachFile.hash == GetHashCode(corePath + "//" + localFile.Name))
+                                LogRecord.WriteInfo(GetFileHash(corePath + "//" + localFile.Name));
+                                if (eachFile.hash == GetFileHash(corePath + "//" + localFile.Name))
                                 {
                                     found = true;
                                 }

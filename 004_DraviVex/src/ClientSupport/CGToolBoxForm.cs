@@ -46,19 +46,19 @@ namespace ClientSupport
         /// </summary>
         private static System.Drawing.Point GetBoxLocation(System.Drawing.Size boxsize)
         {
-            System.Drawing.Point aa = new System.Drawing.Point();
+            System.Drawing.Point location = new System.Drawing.Point();
             if (Screen.PrimaryScreen.WorkingArea.Width == Screen.PrimaryScreen.Bounds.Width)
             {
 
                 if (Screen.PrimaryScreen.WorkingArea.Top > 0)
                 {
-                    aa.X = Screen.PrimaryScreen.WorkingArea.Right - 1 - boxsize.Width;
-                    aa.Y = Screen.PrimaryScreen.WorkingArea.Top + 1;
+                    location.X = Screen.PrimaryScreen.WorkingArea.Right - 1 - boxsize.Width;
+                    location.Y = Screen.PrimaryScreen.WorkingArea.Top + 1;
                 }
                 else
                 {
-                    aa.X = Screen.PrimaryScreen.WorkingArea.Right - 1 - boxsize.Width;
-                    aa.Y = Screen.PrimaryScreen.WorkingArea.Bottom - 1 - boxsize.Height;
+                    location.X = Screen.PrimaryScreen.WorkingArea.Right - 1 - boxsize.Width;
+                    location.Y = Screen.PrimaryScreen.WorkingArea.Bottom - 1 - boxsize.Height;
                 }
 
             }
@@ -66,18 +66,18 @@ namespace ClientSupport
             {
                 if (Screen.PrimaryScreen.WorkingArea.Left > 0)
                 {
-                    aa.X = Screen.PrimaryScreen.WorkingArea.Left + 1;
-                    aa.Y = Screen.PrimaryScreen.WorkingArea.Bottom - 1 - boxsize.Height;
+                    location.X = Screen.PrimaryScreen.WorkingArea.Left + 1;
+                    location.Y = Screen.PrimaryScreen.WorkingArea.Bottom - 1 - boxsize.Height;
                 }
                 else
                 {
-                    aa.X = Screen.PrimaryScreen.WorkingArea.Right - 1 - boxsize.Width;
-                    aa.Y = Screen.PrimaryScreen.WorkingArea.Bottom - 1 - boxsize.Height;
+                    location.X = Screen.PrimaryScreen.WorkingArea.Right - 1 - boxsize.Width;
+                    location.Y = Screen.PrimaryScreen.WorkingArea.Bottom - 1 - boxsize.Height;
                 }
 
             }
 
-            return aa;
+            return location;
         }
 
         public static void Show(string text)

@@ -15,8 +15,8 @@ namespace ClientSupport
         /// <returns>返回json</returns>
         public static string StructToJson(Object actualObject)
         {
-            JavaScriptSerializer jsreialize = new JavaScriptSerializer();
-            string json = jsreialize.Serialize(actualObject);           
+            JavaScriptSerializer serializer = new JavaScriptSerializer();
+            string json = serializer.Serialize(actualObject);           
             return json;
         }
         #endregion
@@ -27,10 +27,10 @@ namespace ClientSupport
         /// </summary>
         /// <param name="logInfo">json</param>
         /// <returns>生成后的对象</returns>
-        public static LoginMessage LoginResultJsonToString(string logInfo)
+        public static LoginMessage LoginResultJsonToStruct(string logInfo)
         {
-            JavaScriptSerializer jsreialize = new JavaScriptSerializer();
-            LoginMessage responseMessage = jsreialize.Deserialize<LoginMessage>(logInfo);          
+            JavaScriptSerializer serializer = new JavaScriptSerializer();
+            LoginMessage responseMessage = serializer.Deserialize<LoginMessage>(logInfo);          
             return responseMessage;
         }
         #endregion
@@ -41,13 +41,13 @@ namespace ClientSupport
         /// </summary>
         /// <param name="requestResponseInfo">json</param>
         /// <returns>生成后的对象</returns>
-        public static RequestResponseMessage RequestResponseJsonToString(string requestResponseInfo)
+        public static RequestResponseMessage RequestResponseJsonToStruct(string requestResponseInfo)
         {
-            JavaScriptSerializer jsreialize = new JavaScriptSerializer();
+            JavaScriptSerializer serializer = new JavaScriptSerializer();
             RequestResponseMessage responseMessage = new RequestResponseMessage();
 
             try {
-                responseMessage = jsreialize.Deserialize<RequestResponseMessage>(requestResponseInfo);
+                responseMessage = serializer.Deserialize<RequestResponseMessage>(requestResponseInfo);
             } catch (Exception e) {
                 LogRecord.WriteLogTxt(e);
             }

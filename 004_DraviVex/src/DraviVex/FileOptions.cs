@@ -33,8 +33,8 @@ namespace DraviVex
         /// <returns></returns>
         public static string GetUserSettingLocal()
         {
-            string appdataFoder = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-            string UserSettingPath = appdataFoder + "\\ToolBoxClient\\DefaultModel";
+            string appdataFolder = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+            string UserSettingPath = appdataFolder + "\\ToolBoxClient\\DefaultModel";
             return UserSettingPath;
         }
 
@@ -385,18 +385,18 @@ namespace DraviVex
                 string fileName = Path.GetFileName(path);
 
                 string ProjectDrive = GetProjectDrive();
-                string destFoder = ProjectDrive + modelname + "\\";
-                string destFoderSon = null;
+                string destFolder = ProjectDrive + modelname + "\\";
+                string destSubFolder = null;
                 //如果type==1 
                 //复制贴图到项目贴图文件
                 if (type == 1)
                 {
-                    destFoderSon = destFoder + "Maps\\";
-                    if (!Directory.Exists(destFoderSon))
+                    destSubFolder = destFolder + "Maps\\";
+                    if (!Directory.Exists(destSubFolder))
                     {
-                        Directory.CreateDirectory(destFoderSon);
+                        Directory.CreateDirectory(destSubFolder);
                     }
-                    destPath = destFoderSon + fileName;
+                    destPath = destSubFolder + fileName;
                     //复制
                     FileInfo fileInfo = new FileInfo(path);
                     if (fileInfo.Exists)
@@ -406,13 +406,13 @@ namespace DraviVex
                 }
                 else
                 {
-                    destFoderSon = destFoder + "Proxies\\";
+                    destSubFolder = destFolder + "Proxies\\";
 
-                    if (!Directory.Exists(destFoderSon))
+                    if (!Directory.Exists(destSubFolder))
                     {
-                        Directory.CreateDirectory(destFoderSon);
+                        Directory.CreateDirectory(destSubFolder);
                     }
-                    destPath = destFoderSon + fileName;
+                    destPath = destSubFolder + fileName;
 
                     //复制
                     FileInfo fileInfo = new FileInfo(path);
