@@ -85,7 +85,6 @@ namespace ToolBoxClient
             {
                 FileStream fs = File.Create(filePath); //创建文件
                 fs.Close(); //记得关闭流呀
-                fileInfo = new FileInfo(filePath);
             }
             StreamWriter sr = new StreamWriter(filePath, true);//创建一个 StreamWriter的实例，用来 append 内容到 text 文件中.   
             sr.WriteLine("当前时间：" + DateTime.Now.ToString());

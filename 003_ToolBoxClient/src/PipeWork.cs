@@ -86,8 +86,7 @@ namespace ToolBoxClient {
             }
             public string ReadString() {
                 try {
-                    int len = 0;
-                    len = ioStream.ReadByte() * 256;
+                    int len = ioStream.ReadByte() * 256;
                     len += ioStream.ReadByte();
                     if (len < 0) {
                         return null;    //长度字节之前管道已关闭
@@ -111,8 +110,7 @@ namespace ToolBoxClient {
                         ScriptRequest scriptRequest = new ScriptRequest();
                         scriptRequest.msNumber = "00000000";
                         string json = StringAndJsonConvert.StructToJson(scriptRequest);
-                        HttpService request_ms = new HttpService(HttpService.HttpService_LogoutAddress, json, 3);
-                        string result = request_ms.result;
+                        new HttpService(HttpService.HttpService_LogoutAddress, json, 3);
                         System.Environment.Exit(0);
                     }
                     else {
@@ -120,8 +118,7 @@ namespace ToolBoxClient {
                         ScriptRequest scriptRequest = new ScriptRequest();
                         scriptRequest.msNumber = "00000000";
                         string json = StringAndJsonConvert.StructToJson(scriptRequest);
-                        HttpService request_ms = new HttpService(HttpService.HttpService_LogoutAddress, json, 3);
-                        string result = request_ms.result;
+                        new HttpService(HttpService.HttpService_LogoutAddress, json, 3);
                         System.Environment.Exit(0);
                     }
                     return null;
@@ -132,7 +129,7 @@ namespace ToolBoxClient {
                 byte[] outBuffer = streamEncoding.GetBytes(outString);
                 int len = outBuffer.Length;
                 if (len > UInt16.MaxValue) {
-                    len = (int)UInt16.MaxValue;
+                    len = UInt16.MaxValue;
                 }
                 ioStream.WriteByte((byte)(len / 256));
                 ioStream.WriteByte((byte)(len & 255));

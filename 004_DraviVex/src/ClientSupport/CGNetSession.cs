@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Security.Cryptography;
-using System.Web.Script.Serialization;
 using DraviVex;
 using Timer = System.Timers.Timer;
 using ToolBoxClient;
@@ -290,7 +289,6 @@ namespace ClientSupport
                 if (result != null)  //当返回值不为空，说明服务器返回了组件文档的地址列表
                 {
                     //第一步   取得返回ID列表,反序列化字符串json->userFile[]
-                    JavaScriptSerializer jsSerializer = new JavaScriptSerializer();
                     userFile[] arrUserFile = JsonDeserialize<userFile[]>(result);
 
 

@@ -120,9 +120,7 @@ namespace ClientSupport
             {
                 try
                 {
-                    int len = 0;
-
-                    len = ioStream.ReadByte() * 256;
+                    int len = ioStream.ReadByte() * 256;
                     len += ioStream.ReadByte();
                     if (len < 0)
                         return null;    //长度字节之前管道已关闭
@@ -148,9 +146,8 @@ namespace ClientSupport
                         ScriptRequest obj = new ScriptRequest();
                         obj.msNumber = "00000000";
                         string request = StringAndJsonConvert.StructToJson(obj);
-                        HttpService httpRequest = new HttpService(HttpService.HttpService_LogoutAddress,
+                        new HttpService(HttpService.HttpService_LogoutAddress,
                          request, 3);
-                        string result = httpRequest.result;
                         Environment.Exit(0);
                     }
                     else { 
@@ -158,9 +155,8 @@ namespace ClientSupport
                         ScriptRequest obj = new ScriptRequest();
                         obj.msNumber = "00000000";
                     string request = StringAndJsonConvert.StructToJson(obj);
-                    HttpService httpRequest = new HttpService(HttpService.HttpService_LogoutAddress,
+                    new HttpService(HttpService.HttpService_LogoutAddress,
                      request, 3);
-                        string result = httpRequest.result;
                         Environment.Exit(0);
 
                     }
@@ -176,7 +172,7 @@ namespace ClientSupport
             int len = outBuffer.Length;
             if (len > UInt16.MaxValue)
             {
-                len = (int)UInt16.MaxValue;
+                len = UInt16.MaxValue;
             }
             ioStream.WriteByte((byte)(len / 256));
             ioStream.WriteByte((byte)(len & 255));

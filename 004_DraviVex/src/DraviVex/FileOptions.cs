@@ -247,7 +247,7 @@ namespace DraviVex
                     Array.Resize(ref pathstr, Math.Max(pathstr.Length, fbd.FileNames.Length));    //多于100个文件时放得下全部
                     for (int i = 0; i < fbd.FileNames.Length; i++)
                     {
-                        pathstr[i] = fbd.FileNames[i].ToString();
+                        pathstr[i] = fbd.FileNames[i];
                     }
                 }
             }
@@ -296,7 +296,7 @@ namespace DraviVex
                     Array.Resize(ref pathstr, Math.Max(pathstr.Length, fbd.FileNames.Length));    //多于100个文件时放得下全部
                     for (int i = 0; i < fbd.FileNames.Length; i++)
                     {
-                        pathstr[i] = fbd.FileNames[i].ToString();
+                        pathstr[i] = fbd.FileNames[i];
                     }
                 }
             }
@@ -482,7 +482,6 @@ namespace DraviVex
             int flag = pathstr.LastIndexOf("\\");
             fileName = pathstr.Substring(flag + 1, pathstr.Length - flag - 1);
 
-            string destfullPath = destPath + "\\" + fileName;
             return fileName;
         }
 

@@ -122,8 +122,7 @@ namespace DraviVex
             try
             {
                 MulitLanguage multiLanguage = new MulitLanguage();
-                int lang = multiLanguage.GetLanguageID();
-                return lang;
+                return multiLanguage.GetLanguageID();
             }
             catch (Exception e)
             {

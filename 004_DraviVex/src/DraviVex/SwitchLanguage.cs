@@ -68,12 +68,11 @@ namespace DraviVex
             if (item != null)
             {
                 resources.ApplyResources(item, item.Name);
-                ToolStripMenuItem tsmi = item;
-                if (tsmi.DropDownItems.Count > 0)
+                if (item.DropDownItems.Count > 0)
                 {
-                    foreach (ToolStripItem items in tsmi.DropDownItems)
+                    foreach (ToolStripItem subItem in item.DropDownItems)
                     {
-                        Loading(items as ToolStripMenuItem, resources);    //分隔符等非菜单项为null，跳过
+                        Loading(subItem as ToolStripMenuItem, resources);    //分隔符等非菜单项为null，跳过
                     }
                 }
             }
