@@ -523,8 +523,8 @@ namespace DraviVex
                         if (tmpDrivename != null)
                         {
                             ProjectDrive = tmpDrivename + ":\\Project Folder\\";
-                            iniOptions.SetProjectDrive(1, "1");
-                            iniOptions.SetProjectDrive(2, ProjectDrive);
+                            iniOptions.SetProjectDrive((int)IniOptions.ToolBoxStruct.bindproject, "1");
+                            iniOptions.SetProjectDrive((int)IniOptions.ToolBoxStruct.workPath, ProjectDrive);
                         }
                     }
                     catch (Exception ex)
@@ -559,8 +559,8 @@ namespace DraviVex
                     if (tmpDrivename != null)
                     {
                         ProjectDrive = tmpDrivename + ":\\Project Folder\\";
-                        iniOptions.SetProjectDrive(1, "1");
-                        iniOptions.SetProjectDrive(2, ProjectDrive);
+                        iniOptions.SetProjectDrive((int)IniOptions.ToolBoxStruct.bindproject, "1");
+                        iniOptions.SetProjectDrive((int)IniOptions.ToolBoxStruct.workPath, ProjectDrive);
                     }
                 }
                 catch (Exception exx)
